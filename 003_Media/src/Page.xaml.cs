@@ -18,7 +18,7 @@ namespace Media {
             // "緩衝：50%".
             txtBuffering.Text = String.Format("緩衝：{0:##%}", this.video.BufferingProgress);
 
-            if (this.video.BufferingProgress == 99.9)
+            if (this.video.BufferingProgress >= 1)
             {
                 this.txtBuffering.Visibility = System.Windows.Visibility.Collapsed;
             }
