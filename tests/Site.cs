@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using Silverlight.Hosting;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+    /// <summary>Opens the site's pages in the stand-in browser and reads what it shows.</summary>
+    internal static class Site
+    {
+        internal static readonly string Web = FindWeb();
+
+        private static string FindWeb()
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Web", "index.htm"))) dir = Path.GetDirectoryName(dir);
+            return Path.Combine(dir, "Web");
+        }
+
+        internal static WebBrowser Open(string page, string cookies = null, string web = null)
+        {
+            WebBrowser browser = new WebBrowser(cookies);
+            browser.Open(Path.Combine(web ?? Web, page));
+            return browser;
+        }
+
+        internal static T Get<T>(this WebBrowser browser, string name) where T : class
+        {
+            T element = browser.Find(name) as T;
+            Assert.NotNull(element);
+            return element;
+        }
+
+        internal static void Do(this WebBrowser browser, params string[] commands)
+        {
+            foreach (string command in commands) browser.Command(command);
+        }
+
+        /// <summary>The index of the first printed line that starts with the text, after asserting there is one.</summary>
+        internal static int Printed(this WebBrowser browser, string start)
+        {
+            int index = browser.Lines.FindIndex(line => line.StartsWith(start));
+            Assert.True(index >= 0, "no line " + start + " in:\n" + string.Join("\n", browser.Lines));
+            return index;
+        }
+
+        internal static string Source(this WebBrowser browser, string image)
+        {
+            return ((System.Windows.Media.Imaging.BitmapImage)browser.Get<System.Windows.Controls.Image>(image).Source).UriSource.OriginalString;
+        }
+    }
+}
