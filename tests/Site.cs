@@ -47,6 +47,17 @@ namespace Program.Tests
             return index;
         }
 
+        /// <summary>Records, in order, each named storyboard of the XAML root around the element as it completes.</summary>
+        internal static System.Collections.Generic.List<string> Record(this WebBrowser browser, string element, params string[] storyboards)
+        {
+            System.Collections.Generic.List<string> completed = new System.Collections.Generic.List<string>();
+            foreach (string name in storyboards)
+            {
+                ((System.Windows.Media.Animation.Storyboard)browser.Get<System.Windows.FrameworkElement>(element).FindName(name)).Completed += delegate { completed.Add(name); };
+            }
+            return completed;
+        }
+
         internal static string Source(this WebBrowser browser, string image)
         {
             return ((System.Windows.Media.Imaging.BitmapImage)browser.Get<System.Windows.Controls.Image>(image).Source).UriSource.OriginalString;

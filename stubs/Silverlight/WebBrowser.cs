@@ -27,6 +27,7 @@ namespace Silverlight.Hosting
         private Uri xap;
         private Application app;
         private Uri navigation;
+        private List<UIElement> hover = new List<UIElement>();
 
         /// <summary>Starts with cookies such as "item_id=2" (separated by ';'), or none.</summary>
         public WebBrowser(string startCookies = null)
@@ -96,6 +97,7 @@ namespace Silverlight.Hosting
                 Application.Report(error);
             }
             this.app = null;
+            this.hover.Clear();
             Application.Current = null;
             Dispatcher.Current.Clear();
             HtmlPage.Window.DetachAll();
@@ -232,7 +234,12 @@ namespace Silverlight.Hosting
             this.Run(Dispatcher.Current.Now);
         }
 
-        /// <summary>A mouse event at X,Y relative to the element; button and move events bubble up.</summary>
+        /// <summary>
+        /// A mouse event at X,Y relative to the element; button and move events bubble up. The
+        /// pointer is over an element and all its parents: entering one raises MouseLeave on what
+        /// the pointer left and MouseEnter on what it newly entered; leaving one leaves it and
+        /// everything below it.
+        /// </summary>
         public void Mouse(string kind, string name, double x = 0, double y = 0)
         {
             UIElement element = this.Target<UIElement>(name);
@@ -240,12 +247,28 @@ namespace Silverlight.Hosting
             Point offset = MouseEventArgs.Offset(element);
             Point at = new Point(offset.X + x, offset.Y + y);
             MouseButtonEventArgs e = new MouseButtonEventArgs(at) { OriginalSource = element };
+            List<UIElement> chain = new List<UIElement>();
+            for (UIElement target = element; target != null; target = target.parent as UIElement) chain.Add(target);
+            if (kind == "enter" || kind == "leave")
+            {
+                if (kind == "leave") chain.RemoveAt(0);
+                if (kind == "leave" && !this.hover.Contains(element)) return;
+                List<UIElement> left = this.hover.Except(chain).ToList();
+                List<UIElement> entered = chain.Except(this.hover).Reverse().ToList();
+                this.hover = chain;
+                this.Input(delegate
+                {
+                    foreach (UIElement target in left) target.RaiseMouse("leave", new MouseEventArgs(at) { OriginalSource = element });
+                    foreach (UIElement target in entered) target.RaiseMouse("enter", new MouseEventArgs(at) { OriginalSource = element });
+                });
+                return;
+            }
             this.Input(delegate
             {
-                for (UIElement target = element; target != null && !e.Handled; target = target.parent as UIElement)
+                foreach (UIElement target in chain)
                 {
-                    target.RaiseMouse(kind, kind == "down" || kind == "up" ? e : new MouseEventArgs(at) { OriginalSource = element });
-                    if (kind == "enter" || kind == "leave") break;
+                    target.RaiseMouse(kind, kind == "move" ? new MouseEventArgs(at) { OriginalSource = element } : e);
+                    if (e.Handled) break;
                 }
             });
         }
