@@ -27,6 +27,16 @@ namespace Program.Tests
             return browser;
         }
 
+        /// <summary>A small site folder of its own: Good.htm and the given data file.</summary>
+        internal static string Folder(string mspDatas)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "site-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "ClientBin"));
+            File.Copy(Path.Combine(Web, "Good.htm"), Path.Combine(dir, "Good.htm"));
+            File.WriteAllText(Path.Combine(dir, "ClientBin", "mspDatas.xml"), "<mspDatas>" + mspDatas + "</mspDatas>");
+            return dir;
+        }
+
         internal static T Get<T>(this WebBrowser browser, string name) where T : class
         {
             T element = browser.Find(name) as T;

@@ -37,10 +37,9 @@ namespace Good
         private int now_page = 1;   //影片截圖的當前頁數
         private Storyboard sb1 = new Storyboard();
         /// <summary>
-        /// This uses integer division. 1 image at 3 per page gives 0 + 1 = 1 page, and 4 images
-        /// give 2.
+        /// This rounds up. 1 to 3 images at 3 per page give 1 page, and 4 images give 2.
         /// </summary>
-        private int total_page = video_img.Length / show_img_cnt + 1;   //影片截圖的總頁數
+        private int total_page = (video_img.Length + show_img_cnt - 1) / show_img_cnt;   //影片截圖的總頁數
         public bool video_drag = false;//是否正在拉動影片進度條
 
         public Uc_onlineTeaching(int CID)
@@ -100,11 +99,12 @@ namespace Good
         //控制 arrow 可視
         private void arrowVisible()
         {
-            // Page 1 is tested first, so with a single page both arrows stay hidden.
+            // Page 1 is tested first: the left arrow stays hidden, and the right one shows only
+            // when there are more pages.
             if (now_page == 1)
             {
                 arrowLeft.Visibility = Visibility.Collapsed;
-                arrowRight.Visibility = Visibility.Collapsed;
+                arrowRight.Visibility = now_page < total_page ? Visibility.Visible : Visibility.Collapsed;
             }
             else if (1 < now_page && now_page < total_page)
             {
@@ -409,6 +409,17 @@ namespace Good
                 // s.
                 video.Position = TimeSpan.FromSeconds(video.NaturalDuration.TimeSpan.TotalSeconds * processPoint.Value);
             }
+        }
+
+        //拉動影片進度條
+        private void processPoint_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            video_drag = true;
+        }
+
+        private void processPoint_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            video_drag = false;
         }
 
         //Storyboard剛結束時，重置控制項可動
