@@ -11,12 +11,13 @@ using Silverlight.Hosting;
 
 namespace System.Windows.Controls
 {
-    public class UIElementCollection : IEnumerable<UIElement>
+    /// <summary>A list whose elements get its owner as their parent.</summary>
+    public class PresentationFrameworkCollection<T> : IEnumerable<T>
     {
-        private readonly List<UIElement> items = new List<UIElement>();
+        private readonly List<T> items = new List<T>();
         private readonly UIElement owner;
 
-        internal UIElementCollection(UIElement owner)
+        internal PresentationFrameworkCollection(UIElement owner)
         {
             this.owner = owner;
         }
@@ -26,29 +27,29 @@ namespace System.Windows.Controls
             get { return this.items.Count; }
         }
 
-        public UIElement this[int index]
+        public T this[int index]
         {
             get { return this.items[index]; }
         }
 
-        public void Add(UIElement element)
+        public void Add(T item)
         {
-            this.Insert(this.items.Count, element);
+            this.Insert(this.items.Count, item);
         }
 
-        public void Insert(int index, UIElement element)
+        public void Insert(int index, T item)
         {
-            this.items.Insert(index, element);
-            this.owner.Adopt(element);
+            this.items.Insert(index, item);
+            this.owner.Adopt(item);
         }
 
-        public bool Remove(UIElement element)
+        public bool Remove(T item)
         {
-            element.parent = null;
-            return this.items.Remove(element);
+            if (item is UIElement) ((UIElement)(object)item).parent = null;
+            return this.items.Remove(item);
         }
 
-        public IEnumerator<UIElement> GetEnumerator()
+        public IEnumerator<T> GetEnumerator()
         {
             return this.items.GetEnumerator();
         }
@@ -56,6 +57,20 @@ namespace System.Windows.Controls
         IEnumerator IEnumerable.GetEnumerator()
         {
             return this.items.GetEnumerator();
+        }
+    }
+
+    public class UIElementCollection : PresentationFrameworkCollection<UIElement>
+    {
+        internal UIElementCollection(UIElement owner) : base(owner)
+        {
+        }
+    }
+
+    public class ItemCollection : PresentationFrameworkCollection<object>
+    {
+        internal ItemCollection(UIElement owner) : base(owner)
+        {
         }
     }
 
@@ -81,11 +96,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty TopProperty = new DependencyProperty(typeof(double), 0.0);
         public static readonly DependencyProperty ZIndexProperty = new DependencyProperty(typeof(int), 0);
 
-        public static void SetLeft(UIElement element, double length)
-        {
-            element.SetValue(LeftProperty, length);
-        }
-
         public static void SetTop(UIElement element, double length)
         {
             element.SetValue(TopProperty, length);
@@ -98,9 +108,6 @@ namespace System.Windows.Controls
 
     public class Control : FrameworkElement
     {
-        public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
-        public double FontSize { get; set; } = 11;
     }
 
     public class ContentControl : Control
@@ -149,7 +156,7 @@ namespace System.Windows.Controls
 
         internal void RaiseClick()
         {
-            if (this.Click != null) this.Click(this, new RoutedEventArgs { OriginalSource = this });
+            if (this.Click != null) this.Click(this, new RoutedEventArgs());
         }
     }
 
@@ -160,38 +167,6 @@ namespace System.Windows.Controls
     public class HyperlinkButton : ButtonBase
     {
         public Uri NavigateUri { get; set; }
-    }
-
-    public class ItemCollection : IEnumerable<object>
-    {
-        private readonly List<object> items = new List<object>();
-        private readonly UIElement owner;
-
-        internal ItemCollection(UIElement owner)
-        {
-            this.owner = owner;
-        }
-
-        public int Count
-        {
-            get { return this.items.Count; }
-        }
-
-        public void Add(object item)
-        {
-            this.items.Add(item);
-            this.owner.Adopt(item);
-        }
-
-        public IEnumerator<object> GetEnumerator()
-        {
-            return this.items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return this.items.GetEnumerator();
-        }
     }
 
     public class ItemsControl : Control
@@ -213,24 +188,15 @@ namespace System.Windows.Controls
     {
         public double VerticalOffset { get; private set; }
 
-        /// <summary>The sum of the item heights of the ItemsControl inside.</summary>
-        public double ExtentHeight
+        /// <summary>The sum of the item heights of the ItemsControl inside, less the viewport's height.</summary>
+        public double ScrollableHeight
         {
             get
             {
                 ItemsControl items = this.Content as ItemsControl;
-                return items == null ? 0 : items.Items.OfType<FrameworkElement>().Sum(item => item.ActualHeight);
+                double extent = items == null ? 0 : items.Items.OfType<FrameworkElement>().Sum(item => item.ActualHeight);
+                return Math.Max(0, extent - this.ActualHeight);
             }
-        }
-
-        public double ViewportHeight
-        {
-            get { return this.ActualHeight; }
-        }
-
-        public double ScrollableHeight
-        {
-            get { return Math.Max(0, this.ExtentHeight - this.ViewportHeight); }
         }
 
         public void ScrollToVerticalOffset(double offset)
@@ -256,7 +222,7 @@ namespace System.Windows.Controls
                 double coerced = Math.Max(this.Minimum, Math.Min(value, this.Maximum));
                 if (coerced.Equals(this.value)) return;
                 this.value = coerced;
-                if (this.ValueChanged != null) this.ValueChanged(this, new RoutedEventArgs { OriginalSource = this });
+                if (this.ValueChanged != null) this.ValueChanged(this, new RoutedEventArgs());
             }
         }
     }
@@ -291,7 +257,7 @@ namespace System.Windows.Controls
         }
     }
 
-    public enum MediaElementState { Closed, Opening, Buffering, Playing, Paused, Stopped }
+    public enum MediaElementState { Closed, Opening, Playing, Paused, Stopped }
 
     /// <summary>
     /// Decodes nothing. A source opens on the next turn unless it is a file that does not exist;
@@ -425,7 +391,7 @@ namespace System.Windows.Controls
 
         private void Raise(RoutedEventHandler handler)
         {
-            if (handler != null) handler(this, new RoutedEventArgs { OriginalSource = this });
+            if (handler != null) handler(this, new RoutedEventArgs());
         }
     }
 }

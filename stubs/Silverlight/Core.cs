@@ -96,12 +96,12 @@ namespace System.Windows
             }
         }
 
-        internal void RaiseMouse(string kind, MouseEventArgs e)
+        internal void RaiseMouse(string kind, MouseButtonEventArgs e)
         {
             MouseEventHandler plain = kind == "enter" ? this.MouseEnter : kind == "leave" ? this.MouseLeave : kind == "move" ? this.MouseMove : null;
             MouseButtonEventHandler button = kind == "down" ? this.MouseLeftButtonDown : kind == "up" ? this.MouseLeftButtonUp : null;
             if (plain != null) plain(this, e);
-            if (button != null) button(this, (MouseButtonEventArgs)e);
+            if (button != null) button(this, e);
         }
     }
 
@@ -171,7 +171,6 @@ namespace System.Windows
 
     public class RoutedEventArgs : EventArgs
     {
-        public object OriginalSource { get; internal set; }
     }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
@@ -221,11 +220,6 @@ namespace System.Windows
         public Duration(TimeSpan timeSpan)
         {
             this.timeSpan = timeSpan;
-        }
-
-        public static Duration Automatic
-        {
-            get { return new Duration(); }
         }
 
         public bool HasTimeSpan

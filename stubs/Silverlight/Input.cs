@@ -52,7 +52,6 @@ namespace System.Windows.Input
 
     public static class Cursors
     {
-        public static Cursor Arrow { get; } = new Cursor();
         public static Cursor Hand { get; } = new Cursor();
     }
 }

@@ -22,7 +22,6 @@ namespace System.Windows.Media
 
     public static class Colors
     {
-        public static Color Black { get { return Color.FromArgb(255, 0, 0, 0); } }
         public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
         public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
         public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
@@ -79,7 +78,7 @@ namespace System.Windows.Media
     {
     }
 
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { None, Fill }
 
     public static class VisualTreeHelper
     {

@@ -101,7 +101,6 @@ namespace Silverlight.Hosting
             Application.Current = null;
             Dispatcher.Current.Clear();
             HtmlPage.Window.DetachAll();
-            HtmlPage.Document.DetachAll();
         }
 
         internal void RequestNavigation(Uri address)
@@ -245,21 +244,23 @@ namespace Silverlight.Hosting
             UIElement element = this.Target<UIElement>(name);
             if (element == null) return;
             Point offset = MouseEventArgs.Offset(element);
-            Point at = new Point(offset.X + x, offset.Y + y);
-            MouseButtonEventArgs e = new MouseButtonEventArgs(at) { OriginalSource = element };
+            MouseButtonEventArgs e = new MouseButtonEventArgs(new Point(offset.X + x, offset.Y + y));
             List<UIElement> chain = new List<UIElement>();
             for (UIElement target = element; target != null; target = target.parent as UIElement) chain.Add(target);
             if (kind == "enter" || kind == "leave")
             {
-                if (kind == "leave") chain.RemoveAt(0);
-                if (kind == "leave" && !this.hover.Contains(element)) return;
+                if (kind == "leave")
+                {
+                    if (!this.hover.Contains(element)) return;
+                    chain.RemoveAt(0);
+                }
                 List<UIElement> left = this.hover.Except(chain).ToList();
                 List<UIElement> entered = chain.Except(this.hover).Reverse().ToList();
                 this.hover = chain;
                 this.Input(delegate
                 {
-                    foreach (UIElement target in left) target.RaiseMouse("leave", new MouseEventArgs(at) { OriginalSource = element });
-                    foreach (UIElement target in entered) target.RaiseMouse("enter", new MouseEventArgs(at) { OriginalSource = element });
+                    foreach (UIElement target in left) target.RaiseMouse("leave", e);
+                    foreach (UIElement target in entered) target.RaiseMouse("enter", e);
                 });
                 return;
             }
@@ -267,7 +268,7 @@ namespace Silverlight.Hosting
             {
                 foreach (UIElement target in chain)
                 {
-                    target.RaiseMouse(kind, kind == "move" ? new MouseEventArgs(at) { OriginalSource = element } : e);
+                    target.RaiseMouse(kind, e);
                     if (e.Handled) break;
                 }
             });
