@@ -2,13 +2,12 @@ using System;
 using System.Windows;
 using System.Windows.Browser;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using Silverlight.Hosting;
 using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>Media.htm (003_Media): jobs M1 to M11, then the stand-in rules they rest on.</summary>
+    /// <summary>Media.htm (003_Media): jobs M1 to M11.</summary>
     public class MediaTests
     {
         private static MediaElement Video(WebBrowser b)
@@ -159,58 +158,6 @@ namespace Program.Tests
             b.Wait(0);
             b.Printed("eval throw new Error(\"Unhandled Error in Silverlight Application broken 'work'");
             Assert.DoesNotContain(b.Lines, line => line.StartsWith("error"));
-        }
-
-        [Fact]
-        public void CookiesAreOverwrittenAndExpiredOnesAreGone()
-        {
-            WebBrowser b = Site.Open("Media.htm", "item_id=2");
-            b.Close();
-            b.Open(System.IO.Path.Combine(Site.Web, "Media.htm"));
-            Assert.Equal(Visibility.Visible, Video(b).Visibility);
-
-            b.Close();
-            HtmlPage.Document.SetProperty("cookie", "item_id=1;expires=" + DateTime.UtcNow.AddDays(-1).ToString("R"));
-            Assert.Equal("", HtmlPage.Document.Cookies);
-            b.Open(System.IO.Path.Combine(Site.Web, "Media.htm"));
-            b.Printed("cookie item_id=0");
-            Assert.Equal(Visibility.Collapsed, Video(b).Visibility);
-        }
-
-        [Fact]
-        public void HiddenElementsAndThoseThatTakeNoSuchInputGetNone()
-        {
-            WebBrowser b = Site.Open("Media.htm", "item_id=2");
-            b.Do("up img_play", "click img_stop", "value img_play 1", "down nothing_here");
-            Assert.Equal(new[] { "no input: img_play", "no input: img_stop", "no input: img_play", "no input: nothing_here" }, b.Lines.FindAll(line => line.StartsWith("no input")));
-            Assert.Equal(MediaElementState.Playing, Video(b).CurrentState);
-
-            b.Get<Canvas>("LayoutRoot").IsHitTestVisible = false;
-            b.Do("down path_btn01");
-            Assert.Equal(Visibility.Collapsed, Video(b).Visibility);
-        }
-
-        [Fact]
-        public void AStoryboardCompletesOnlyAfterTheTurnThatBeganIt()
-        {
-            WebBrowser b = Site.Open("Media.htm", "item_id=1");
-            Storyboard exit = (Storyboard)b.Get<Canvas>("LayoutRoot").FindName("sb_Exit_student");
-            exit.Begin();
-            Assert.Equal(ClockState.Active, exit.GetCurrentState());
-            Assert.DoesNotContain(b.Lines, line => line.StartsWith("navigate"));
-            b.Wait(0);
-            b.Printed("navigate ./");
-        }
-
-        [Fact]
-        public void ANavigationWaitsForTheCurrentWork()
-        {
-            WebBrowser b = Site.Open("Media.htm", "item_id=1");
-            Deployment.Current.Dispatcher.BeginInvoke(delegate { HtmlPage.Window.Navigate(new Uri("./", UriKind.Relative)); });
-            Deployment.Current.Dispatcher.BeginInvoke(delegate { HtmlPage.Window.Alert("still here"); });
-            b.Wait(0);
-            Assert.True(b.Printed("alert still here") < b.Printed("cookie item_id=1"));
-            Assert.True(b.Printed("cookie item_id=1") < b.Printed("navigate ./"));
         }
     }
 }

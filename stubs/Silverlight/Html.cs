@@ -1,5 +1,5 @@
 // Part of the Silverlight stand-in: System.Windows.Browser (the page's document and window) and
-// System.Net.WebClient, over the stand-in browser in Browser.cs.
+// System.Net.WebClient, over the stand-in browser in WebBrowser.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
