@@ -61,6 +61,10 @@ namespace Program.Tests
             b = Site.Open("Good.htm");
             b.Printed("cookie item_id=0");
             Assert.True(b.Get<Canvas>("LayoutRoot").IsHitTestVisible);
+
+            b = Site.Open("Good.htm", "lang=en");
+            Assert.True(b.Get<Canvas>("LayoutRoot").IsHitTestVisible);
+            Assert.DoesNotContain(b.Lines, line => line.StartsWith("error"));
         }
 
         [Fact]

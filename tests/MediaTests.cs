@@ -35,9 +35,9 @@ namespace Program.Tests
 
             b = Site.Open("Media.htm");
             b.Printed("cookie item_id=0");
-            Assert.Equal(Visibility.Collapsed, Video(b).Visibility);
-            Assert.Equal(Visibility.Collapsed, b.Get<Canvas>("cns_video_controls").Visibility);
-            Assert.EndsWith("media_button_01_out.png", b.Source("img_button01"));
+            Assert.Equal(Visibility.Visible, Video(b).Visibility);
+            Assert.Equal(Visibility.Visible, b.Get<Canvas>("cns_video_controls").Visibility);
+            Assert.EndsWith("media_button_01_over.png", b.Source("img_button01"));
             Assert.EndsWith("media_button_02_out.png", b.Source("img_button02"));
         }
 
@@ -124,9 +124,11 @@ namespace Program.Tests
             b.Do("wait 1");
             Assert.Equal(MediaElementState.Stopped, Video(b).CurrentState);
 
+            b = Site.Open("Media.htm", "item_id=1");
             Video(b).Source = new Uri("no-such-clip.wmv", UriKind.Relative);
-            b.Wait(0);
+            b.Do("up img_play", "wait 1");
             b.Printed("alert 文件保存在或文件格式不支持！");
+            Assert.Equal(0, b.Get<Slider>("processPoint").Value);
         }
 
         [Fact]

@@ -21,8 +21,10 @@ namespace Good
             Init();
 
             // The stored cookie text "1" becomes 0 here, and the freshly initialised "0" becomes
-            // -1.
-            InitAnimator(Convert.ToInt32(GetCookies("item_id")) - 1);
+            // -1, as does a missing or unreadable one.
+            int item_id;
+            int.TryParse(GetCookies("item_id"), out item_id);
+            InitAnimator(item_id - 1);
         }
 
 

@@ -48,13 +48,19 @@ namespace Good
                 }
                 // Maps the scroll offset onto the ball's track, which runs from 90 to 510 (420
                 // long). For example, an offset of half of ScrollableHeight gives 90 + 210 = 300.
-                double moveToPosition = 90 + 420 * (dlst_msps.VerticalOffset / dlst_msps.ScrollableHeight);
+                // A list that fits its view has nothing to scroll, and the ball stays at 90.
+                double moveToPosition = dlst_msps.ScrollableHeight > 0 ? 90 + 420 * (dlst_msps.VerticalOffset / dlst_msps.ScrollableHeight) : 90;
                 img_scrall_ball.SetValue(Canvas.TopProperty, moveToPosition);
             };
         }
 
         private void client_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            // A failed download has no result to read, and the panel stays empty.
+            if (e.Error != null)
+            {
+                return;
+            }
             XmlReader reader = XmlReader.Create(new StringReader(e.Result));
             XDocument myXDoc = XDocument.Load(reader);
 
@@ -104,10 +110,11 @@ namespace Good
                     tmp_msn = msp.msn;
                 }
                 data_Uc.tb_msn.Text = "MSN: " + tmp_msn;
-                // The link shows the title when there is one and the URL otherwise. new
-                // Uri(string) needs an absolute URL here.
+                // The link shows the title when there is one and the URL otherwise. Only an
+                // absolute URL becomes the link's address.
                 if (msp.blogUrl != "")
                 {
+                    Uri blogUri;
                     if (msp.blogTitle != "")
                     {
                         data_Uc.linkbtn_blog.Content = msp.blogTitle;
@@ -116,7 +123,10 @@ namespace Good
                     {
                         data_Uc.linkbtn_blog.Content = msp.blogUrl;
                     }
-                    data_Uc.linkbtn_blog.NavigateUri = new Uri(msp.blogUrl);
+                    if (Uri.TryCreate(msp.blogUrl, UriKind.Absolute, out blogUri))
+                    {
+                        data_Uc.linkbtn_blog.NavigateUri = blogUri;
+                    }
                 }
                 else
                 {
@@ -159,9 +169,9 @@ namespace Good
         }
 
         /// <summary>
-        /// A click below or above the ball moves it 50 pixels toward the click. A click on the ball
-        /// itself leaves it in place. Either way the list is re-synced from the ball's top: a top
-        /// of 300 gives (300 - 90) / 420 = 0.5 of ScrollableHeight.
+        /// A click below or above the ball moves it 50 pixels toward the click, within the track's
+        /// 90..510. A click on the ball itself leaves it in place. Either way the list is re-synced
+        /// from the ball's top: a top of 300 gives (300 - 90) / 420 = 0.5 of ScrollableHeight.
         /// </summary>
         private void cns_scrall_line_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -169,11 +179,11 @@ namespace Good
             double movespeed = 50;
             if (y > Convert.ToDouble(this.img_scrall_ball.GetValue(Canvas.TopProperty)) + this.img_scrall_ball.Height)
             {
-                this.img_scrall_ball.SetValue(Canvas.TopProperty, Convert.ToDouble(this.img_scrall_ball.GetValue(Canvas.TopProperty)) + movespeed);
+                this.img_scrall_ball.SetValue(Canvas.TopProperty, Math.Min(510, Convert.ToDouble(this.img_scrall_ball.GetValue(Canvas.TopProperty)) + movespeed));
             }
             else if (y < Convert.ToDouble(this.img_scrall_ball.GetValue(Canvas.TopProperty)))
             {
-                this.img_scrall_ball.SetValue(Canvas.TopProperty, Convert.ToDouble(this.img_scrall_ball.GetValue(Canvas.TopProperty)) - movespeed);
+                this.img_scrall_ball.SetValue(Canvas.TopProperty, Math.Max(90, Convert.ToDouble(this.img_scrall_ball.GetValue(Canvas.TopProperty)) - movespeed));
             }
             this.dlst_msps.ScrollToVerticalOffset(
                     (Convert.ToDouble(this.img_scrall_ball.GetValue(Canvas.TopProperty)) - 90) / 420 * dlst_msps.ScrollableHeight

@@ -53,6 +53,11 @@ namespace Good
 
         private void _timer_Tick(object sender, EventArgs e)
         {
+            // A media that is still opening, or closed after a failure, has no length to read.
+            if (video.CurrentState == MediaElementState.Opening || video.CurrentState == MediaElementState.Closed)
+            {
+                return;
+            }
             double _bar_time = processPoint.Maximum;
             double _v_total = video.NaturalDuration.TimeSpan.TotalSeconds;
             double _v_cur = video.Position.TotalSeconds;
@@ -241,9 +246,10 @@ namespace Good
 
         private void img_btnClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The timer is stopped before the control leaves the tree, so it no longer reads the
-            // video.
+            // The timer is stopped and the host's full-screen handler removed before the control
+            // leaves the tree, so neither reaches the closed video.
             _timer.Stop();
+            Application.Current.Host.Content.FullScreenChanged -= new EventHandler(Content_FullScreenChanged);
             //這個控制項是插在他母體的畫布上，所以要先取回這個母體才好做Remove
             Canvas p = this.Parent as Canvas;
             p.Children.Remove(this);
@@ -521,6 +527,10 @@ namespace Good
             if (video.BufferingProgress >= 1)
             {
                 txtBuffering.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                txtBuffering.Visibility = Visibility.Visible;
             }
         }
 

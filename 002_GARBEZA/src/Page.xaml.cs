@@ -669,8 +669,8 @@ namespace _GARBEZA
         }
 
         /// <summary>
-        /// Only sb_man_down_b03 being Active makes this return true; the other storyboards' states
-        /// do not affect the result.
+        /// Only a drop (sb_man_down_b01 to sb_man_down_b03) being Active makes this return true;
+        /// the other storyboards' states do not affect the result.
         /// </summary>
         private bool GetManIsLockState()
         {
@@ -692,9 +692,9 @@ namespace _GARBEZA
 
 
 
-            sb_man_down_b01.GetCurrentState();
-            sb_man_down_b02.GetCurrentState();
-            if (sb_man_down_b03.GetCurrentState() == ClockState.Active)
+            if (sb_man_down_b01.GetCurrentState() == ClockState.Active ||
+                sb_man_down_b02.GetCurrentState() == ClockState.Active ||
+                sb_man_down_b03.GetCurrentState() == ClockState.Active)
             {
                 flag = true;
             }

@@ -27,11 +27,17 @@ namespace Media
             Init();          
             int item_id;
             int.TryParse(GetCookies("item_id"), out item_id);
-            // The cookie stores the tab number starting at 1, so "1" opens tab 0, the video.
-            InitAnimator(item_id - 1);
+            // The cookie stores the tab number starting at 1, so "1" opens tab 0, the video. A
+            // first visit's "0", or no item_id at all, opens the video tab too.
+            InitAnimator(Math.Max(item_id - 1, 0));
         }
         private void _timer_Tick(Object sender, EventArgs e)
         {
+            // A media that is still opening, or closed after a failure, has no length to read.
+            if (video.CurrentState == MediaElementState.Opening || video.CurrentState == MediaElementState.Closed)
+            {
+                return;
+            }
             double val_p = processPoint.Maximum;
             double time_span = video.NaturalDuration.TimeSpan.TotalSeconds;
             double p_time = video.Position.TotalSeconds;

@@ -22,6 +22,10 @@ namespace Media {
             {
                 this.txtBuffering.Visibility = System.Windows.Visibility.Collapsed;
             }
+            else
+            {
+                this.txtBuffering.Visibility = System.Windows.Visibility.Visible;
+            }
         }
 
         private void video_CurrentStateChanged(object sender, RoutedEventArgs e)
