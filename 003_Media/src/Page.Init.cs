@@ -17,11 +17,11 @@ namespace Media
         #region 宣告初始化
         public void Init()
         {
-            sb_Start_media.Completed += new EventHandler(sb_Start_student_Completed);
+            sb_Start_media.Completed += new EventHandler(sb_Start_media_Completed);
 
-            sb_Exit_student.Completed += new EventHandler(sb_Exit_student_Completed);
+            sb_Exit_media.Completed += new EventHandler(sb_Exit_media_Completed);
 
-            // Input stays disabled until sb_Start_media completes and sb_Start_student_Completed
+            // Input stays disabled until sb_Start_media completes and sb_Start_media_Completed
             // turns it back on.
             LayoutRoot.IsHitTestVisible = false;
 
@@ -129,13 +129,13 @@ namespace Media
 
 
         #region 動畫結束事件
-        private void sb_Exit_student_Completed(object sender, EventArgs e)
+        private void sb_Exit_media_Completed(object sender, EventArgs e)
         {
             // The path is relative to the hosting page's address.
             HtmlPage.Window.Navigate(new Uri("./", UriKind.Relative));
         }
 
-        private void sb_Start_student_Completed(object sender, EventArgs e)
+        private void sb_Start_media_Completed(object sender, EventArgs e)
         {
             LayoutRoot.IsHitTestVisible = true;
         }

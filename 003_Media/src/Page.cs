@@ -159,7 +159,7 @@ namespace Media
             LayoutRoot.IsHitTestVisible = false;
             _timer.Stop();
 
-            sb_Exit_student.Begin();
+            sb_Exit_media.Begin();
         }
 
         #endregion
