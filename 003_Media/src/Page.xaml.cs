@@ -32,7 +32,6 @@ namespace Media {
         {
             // 更換按鈕圖示 
             string url = "images/media_cut/";
-            Image tag = img_play;
             // Only paused, stopped and playing change the icon. Other states, such as buffering or
             // opening, leave the current icon in place.
             if (this.video.CurrentState == MediaElementState.Paused ||
@@ -49,7 +48,7 @@ namespace Media {
                 return;
             }
             BitmapImage src = new BitmapImage(new Uri(url, UriKind.Relative));
-            tag.Source = src;
+            this.img_play.Source = src;
 
 
         }
@@ -61,10 +60,7 @@ namespace Media {
 
             // DownloadProgress runs from 0 to 1 and is scaled to the 380-unit bar. For example,
             // 0.25 gives a width of 95 and the text "25%".
-            double vla1 = (double)this.video.DownloadProgress;
-
-            double vla2 = 380;
-            this.rct_ProcessBar.Width = vla2 * vla1;
+            this.rct_ProcessBar.Width = 380 * this.video.DownloadProgress;
 
             txtProgress.Text = Convert.ToInt32(this.video.DownloadProgress * 100).ToString() + "%";
 
