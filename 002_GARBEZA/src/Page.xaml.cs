@@ -7,9 +7,7 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using System.Windows.Shapes;
 using System.Windows.Threading;
-using System.Windows.Browser;
 
 namespace _GARBEZA
 {
@@ -595,7 +593,7 @@ namespace _GARBEZA
                                                     );
 
 
-            ((ScriptObject)HtmlPage.Document).SetProperty("cookie", ck);
+            HtmlPage.Document.SetProperty("cookie", ck);
         }
 
 
