@@ -83,14 +83,14 @@ namespace Good
         {
             Canvas cs = sender as Canvas;
 
-            if (((FrameworkElement)cs).Name == "arrowRight")
+            if (cs.Name == "arrowRight")
             {
                 // Each click shifts the target offset by one canvas width, 640. The right arrow
                 // moves the strip left to show the next page.
                 da1.To = da1.To - img_move;
                 sb1.Begin();
             }
-            else if (((FrameworkElement)cs).Name == "arrowLeft")
+            else if (cs.Name == "arrowLeft")
             {
                 da1.To = da1.To + img_move;
                 sb1.Begin();
@@ -163,8 +163,7 @@ namespace Good
                 Image img = new Image();
                 Image re_img = new Image();
                 BitmapImage tempimg = new BitmapImage(new Uri(img_dir + video_img[i], UriKind.Relative));
-                ImageSource viedoImage = (re_img.Source = tempimg);
-                img.Source = viedoImage;
+                img.Source = re_img.Source = tempimg;
                 // The hover and click handlers cut the first three characters off these names to
                 // get the index. Both prefixes must keep that length, and the index must stay
                 // valid for video_link and video_title.
@@ -459,8 +458,6 @@ namespace Good
         //將Page座標移動至Content座標
         private void SetVideoPosition(MediaElement _media)
         {
-            List<DependencyObject> Frame_list = new List<DependencyObject>();
-
             double left = Convert.ToDouble(_media.GetValue(Canvas.LeftProperty));
             double top = Convert.ToDouble(_media.GetValue(Canvas.TopProperty));
 
@@ -538,7 +535,6 @@ namespace Good
         private void video_CurrentStateChanged(object sender, RoutedEventArgs e)
         {
             string img_str = "images/";
-            Image img = img_play;
             if (video.CurrentState == MediaElementState.Stopped || video.CurrentState == MediaElementState.Paused)
             {
                 img_str += "player_play.png";
@@ -553,7 +549,7 @@ namespace Good
                 return;
             }
             BitmapImage img_cut = new BitmapImage(new Uri(img_str, UriKind.Relative));
-            img.Source = (ImageSource)img_cut;
+            img_play.Source = img_cut;
         }
 
         private void video_DownloadProgressChanged(object sender, RoutedEventArgs e)
