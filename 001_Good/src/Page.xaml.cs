@@ -93,15 +93,14 @@ namespace Good
 
 
             string[] cookieParams;
-            string retval, param;
+            string retval;
             string[] arr;
             cookieParams = strcookies.Split(';');
             retval = "[null]";
 
             foreach (string j in cookieParams)
             {
-                param = j;
-                arr = param.Split('=');
+                arr = j.Split('=');
 
                 if (arr.Length == 2)
                 {
